@@ -1,0 +1,44 @@
+using Foundry.IntegrationGateway.Common;
+using Foundry.IntegrationGateway.Common.ClientApi;
+using System;
+using System.IO;
+using System.Text;
+
+namespace Foundry.IntegrationGateway.Components.DiskWriter
+{
+    public class Program : Starter
+    {
+        private MqReader _fromMq;
+
+        public Program()
+        {
+            LifeSpan = App<Settings>.Instance.LifeSpan;
+        }
+
+        static void Main(string[] args) => Start<Program>(args);
+
+        protected override void Initialize(string[] args = null)
+        {
+            _fromMq = App<MqSettings>.Instance.CreateFromEndPoint();
+            _fromMq.ReadFrom((payload) =>
+            {
+                // Bytes are decoded with the platform default encoding before JSON parsing; the
+                // raw bytes, not this string, are what get written to disk.
+                var d = Encoding.Default.GetString(payload);
+                dynamic o = Utils.DeseSerializeFromJson(d);
+                var reader = _fromMq;
+
+                // OrderType and CustomerOrderNumber are read dynamically, so a message lacking
+                // either throws here before any file is written.
+                reader.WriteTags (new LoggingHelper { DocType = o.OrderType.ToString(), Reference = o.CustomerOrderNumber.ToString(), Payload=d , PoolId = App<MqSettings>.Instance.FromQueue?.PoolId, OrchestrationId = App<MqSettings>.Instance.OrchestrationId?.ToString(), SourceQueue = reader.ReadFromQueueName});
+
+                // File name is the current local tick count plus the configured extension with any
+                // '*' removed, so a pattern like "*.json" yields e.g. "637000000000000000.json".
+                var path = Path.Combine(App<Settings>.Instance.Path, $"{DateTime.Now.Ticks}{App<Settings>.Instance.FileExtension.Replace("*", "")}");
+                File.WriteAllBytes(path, payload);
+                ReportConsole($"{payload.Length} bytes read from [{reader.ReadFromQueueName}] - Written to {path}"); return AknowledgeStatus.OK;
+            });
+        }
+        protected override void Stop() => _fromMq.Dispose();
+    }
+}
