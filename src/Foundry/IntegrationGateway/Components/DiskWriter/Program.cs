@@ -33,8 +33,11 @@ namespace Foundry.IntegrationGateway.Components.DiskWriter
                 reader.WriteTags (new LoggingHelper { DocType = o.OrderType.ToString(), Reference = o.CustomerOrderNumber.ToString(), Payload=d , PoolId = App<MqSettings>.Instance.FromQueue?.PoolId, OrchestrationId = App<MqSettings>.Instance.OrchestrationId?.ToString(), SourceQueue = reader.ReadFromQueueName});
 
                 // File name is the current local tick count plus the configured extension with any
-                // '*' removed, so a pattern like "*.json" yields e.g. "637000000000000000.json".
-                var path = Path.Combine(App<Settings>.Instance.Path, $"{DateTime.Now.Ticks}{App<Settings>.Instance.FileExtension.Replace("*", "")}");
+                // '*' removed, so a pattern like "*.json" yields e.g. "637000000000000000.json"; while
+                // that file exists the count is raised by one, so no earlier message is overwritten.
+                var ticks = DateTime.Now.Ticks;
+                string path;
+                while (File.Exists(path = Path.Combine(App<Settings>.Instance.Path, $"{ticks++}{App<Settings>.Instance.FileExtension.Replace("*", "")}"))) { }
                 File.WriteAllBytes(path, payload);
                 ReportConsole($"{payload.Length} bytes read from [{reader.ReadFromQueueName}] - Written to {path}"); return AknowledgeStatus.OK;
             });
