@@ -26,11 +26,10 @@ namespace Foundry.IntegrationGateway.Components.DiskWriter
                 // raw bytes, not this string, are what get written to disk.
                 var d = Encoding.Default.GetString(payload);
                 dynamic o = Utils.DeseSerializeFromJson(d);
-                var reader = _fromMq;
 
                 // OrderType and CustomerOrderNumber are read dynamically, so a message lacking
                 // either throws here before any file is written.
-                reader.WriteTags (new LoggingHelper { DocType = o.OrderType.ToString(), Reference = o.CustomerOrderNumber.ToString(), Payload=d , PoolId = App<MqSettings>.Instance.FromQueue?.PoolId, OrchestrationId = App<MqSettings>.Instance.OrchestrationId?.ToString(), SourceQueue = reader.ReadFromQueueName});
+                _fromMq.WriteTags (new LoggingHelper { DocType = o.OrderType.ToString(), Reference = o.CustomerOrderNumber.ToString(), Payload=d , PoolId = App<MqSettings>.Instance.FromQueue?.PoolId, OrchestrationId = App<MqSettings>.Instance.OrchestrationId?.ToString(), SourceQueue = _fromMq.ReadFromQueueName});
 
                 // File name is the current local tick count plus the configured extension with any
                 // '*' removed, so a pattern like "*.json" yields e.g. "637000000000000000.json"; while
@@ -39,7 +38,7 @@ namespace Foundry.IntegrationGateway.Components.DiskWriter
                 string path;
                 while (File.Exists(path = Path.Combine(App<Settings>.Instance.Path, $"{ticks++}{App<Settings>.Instance.FileExtension.Replace("*", "")}"))) { }
                 File.WriteAllBytes(path, payload);
-                ReportConsole($"{payload.Length} bytes read from [{reader.ReadFromQueueName}] - Written to {path}"); return AknowledgeStatus.OK;
+                ReportConsole($"{payload.Length} bytes read from [{_fromMq.ReadFromQueueName}] - Written to {path}"); return AknowledgeStatus.OK;
             });
         }
         protected override void Stop() => _fromMq.Dispose();
