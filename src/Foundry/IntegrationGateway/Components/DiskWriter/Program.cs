@@ -24,12 +24,12 @@ namespace Foundry.IntegrationGateway.Components.DiskWriter
             {
                 // Bytes are decoded with the platform default encoding before JSON parsing; the
                 // raw bytes, not this string, are what get written to disk.
-                var d = Encoding.Default.GetString(payload);
-                dynamic o = Utils.DeseSerializeFromJson(d);
+                var json = Encoding.Default.GetString(payload);
+                dynamic order = Utils.DeseSerializeFromJson(json);
 
                 // OrderType and CustomerOrderNumber are read dynamically, so a message lacking
                 // either throws here before any file is written.
-                _fromMq.WriteTags (new LoggingHelper { DocType = o.OrderType.ToString(), Reference = o.CustomerOrderNumber.ToString(), Payload=d , PoolId = App<MqSettings>.Instance.FromQueue?.PoolId, OrchestrationId = App<MqSettings>.Instance.OrchestrationId?.ToString(), SourceQueue = _fromMq.ReadFromQueueName});
+                _fromMq.WriteTags (new LoggingHelper { DocType = order.OrderType.ToString(), Reference = order.CustomerOrderNumber.ToString(), Payload=json , PoolId = App<MqSettings>.Instance.FromQueue?.PoolId, OrchestrationId = App<MqSettings>.Instance.OrchestrationId?.ToString(), SourceQueue = _fromMq.ReadFromQueueName});
 
                 // File name is the current local tick count plus the configured extension with any
                 // '*' removed, so a pattern like "*.json" yields e.g. "637000000000000000.json"; while
